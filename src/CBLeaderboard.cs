@@ -34,7 +34,7 @@ public class CBLeaderboard
         }
     }
 
-    public virtual void Highscore(CBLeaderboardInterval timeInterval, int pageNumber)
+    public virtual void Highscore(CBLeaderboardInterval timeInterval = CBLeaderboardInterval.Total, int pageNumber = 1)
     {
         CBManager.instance.LeaderboardHighscore(_id, timeInterval, pageNumber);
     }
@@ -44,7 +44,7 @@ public class CBLeaderboard
         CBManager.instance.LeaderboardHighscore(_id, timeInterval, highestScorePerPlayer, sumScoresPerPlayer, pageNumber);
     }
     
-    public virtual void HighscoreForAccount(CBUser user, CBLeaderboardInterval timeInterval)
+    public virtual void HighscoreForAccount(CBUser user, CBLeaderboardInterval timeInterval = CBLeaderboardInterval.Total)
     {        
         CBManager.instance.LeaderboardHighscoreForAccount(_id, timeInterval, user);
     }
