@@ -516,7 +516,7 @@ public class DemoGUI : MonoBehaviour
     
     /// <summary>
     /// On success the form is emptied and mailError is reused to show a confirmation line. The mail
-    /// reload then clears busy.
+    /// reload then clears busy; a failure clears it at once.
     /// </summary>
     void OnMailSend(bool success, string error)
     {
@@ -533,6 +533,10 @@ public class DemoGUI : MonoBehaviour
             this.mailSubject = string.Empty;
             this.mailMessage = string.Empty;
             CBManager.instance.LoadMails(false);
+        }
+        else
+        {
+            this.busy = false;
         }
     }
     

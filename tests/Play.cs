@@ -20,7 +20,7 @@ static class Play
         Joystick.position = new Vector2(0, 0);
         Joystick.tapCount = 0;
         Scenes.Load(scene, scene == "game" ? null : server.Value);
-        Frames(1);
+        Frames(3);
     }
 
     public static void Frames(int count)
