@@ -259,14 +259,14 @@ public class PanelTests
     }
 
     [Fact]
-    public void D11_ScreenshotSentListedAndRemoved()
+    public async System.Threading.Tasks.Task D11_ScreenshotSentListedAndRemoved()
     {
         Login(Create("oli"));
         Play.Press("Files");
         Play.Press("Take Screenshot and Send");
         string url = Engine.lastControls[Play.At("ATTACHED FILES") + 1][1];
         Assert.Contains("/files/", url);
-        byte[] png = new HttpClient().GetByteArrayAsync(url).Result;
+        byte[] png = await new HttpClient().GetByteArrayAsync(url);
         Assert.Equal(new byte[] { 137, 80, 78, 71 }, png.Take(4));
         Play.Press("ATTACHED FILES", "Remove");
         Assert.Equal(-1, Play.At("ATTACHED FILES", "Remove"));
@@ -284,7 +284,7 @@ public class PanelTests
         Play.Type("Hello", "Subject:");
         Play.Type("See you", "Message:");
         Play.Press("Send");
-        Assert.True(Engine.lastControls.Any(c => c[1].StartsWith("User not found")));
+        Assert.Contains(Engine.lastControls, c => c[1].StartsWith("User not found"));
         Play.Type(quinn, "To Username:");
         Play.Press("Send");
         Assert.True(Play.Shows("label", "The message was sent"));
