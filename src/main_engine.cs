@@ -181,6 +181,7 @@ public class main_engine : MonoBehaviour
                     // the same formula, so keep the two in step.
                     brojStrela = 10 + (int)Mathf.Round(level/1.5F);
                     nivoBrojStrela = brojStrela;
+                    pogodak = 0;
 
                     // Level prefab mapping: levels 1-2 use level_1, 3-6 use level_2, 7-10 use
                     // level_3, 11-14 use level_4, and 15 uses level_5. Any level above 15 creates
@@ -282,7 +283,7 @@ public class main_engine : MonoBehaviour
 					PokreniIgru();
 				}
 				
-				if (otvorenNivo < 2){GUI.DrawTexture(new Rect(450, 210, 392, 104), levelsMeni[2]); GUI.DrawTexture(new Rect(730, 220,77,98), btnLock);}
+				if (otvorenNivo < 3){GUI.DrawTexture(new Rect(450, 210, 392, 104), levelsMeni[2]); GUI.DrawTexture(new Rect(730, 220,77,98), btnLock);}
 				else if (GUI.Button(new Rect(450, 210, 392, 104), levelsMeni[2]) && selectMeni)
 				{
 					gameObject.GetComponent<AudioSource>().PlayOneShot(zvukMaca);
@@ -290,7 +291,7 @@ public class main_engine : MonoBehaviour
 					PokreniIgru();
 				}
 				
-				if (otvorenNivo < 3){GUI.DrawTexture(new Rect(450, 315, 392, 104), levelsMeni[3]); GUI.DrawTexture(new Rect(730, 325,77,98), btnLock);}
+				if (otvorenNivo < 4){GUI.DrawTexture(new Rect(450, 315, 392, 104), levelsMeni[3]); GUI.DrawTexture(new Rect(730, 325,77,98), btnLock);}
 				else if (GUI.Button(new Rect(450, 315, 392, 104), levelsMeni[3]) && selectMeni)
 				{
 					gameObject.GetComponent<AudioSource>().PlayOneShot(zvukMaca);
@@ -298,7 +299,7 @@ public class main_engine : MonoBehaviour
 					PokreniIgru();
 				}
 				
-				if (otvorenNivo < 4){GUI.DrawTexture(new Rect(450, 420, 392, 104), levelsMeni[4]); GUI.DrawTexture(new Rect(730, 430,77,98), btnLock);}
+				if (otvorenNivo < 5){GUI.DrawTexture(new Rect(450, 420, 392, 104), levelsMeni[4]); GUI.DrawTexture(new Rect(730, 430,77,98), btnLock);}
 				else if (GUI.Button(new Rect(450, 420, 392, 104), levelsMeni[4]) && selectMeni)
 				{
 					gameObject.GetComponent<AudioSource>().PlayOneShot(zvukMaca);
@@ -306,7 +307,7 @@ public class main_engine : MonoBehaviour
 					PokreniIgru();
 				}
 				
-				if (otvorenNivo < 5){GUI.DrawTexture(new Rect(450, 525, 392, 104), levelsMeni[5]); GUI.DrawTexture(new Rect(730, 535,77,98), btnLock);}
+				if (otvorenNivo < 6){GUI.DrawTexture(new Rect(450, 525, 392, 104), levelsMeni[5]); GUI.DrawTexture(new Rect(730, 535,77,98), btnLock);}
 				else if (GUI.Button(new Rect(450, 525, 392, 104), levelsMeni[5]) && selectMeni)
 				{
 					gameObject.GetComponent<AudioSource>().PlayOneShot(zvukMaca);
@@ -314,7 +315,7 @@ public class main_engine : MonoBehaviour
 					PokreniIgru();
 				}
 				
-				if (otvorenNivo < 6){GUI.DrawTexture(new Rect(450, 630, 392, 104), levelsMeni[6]); GUI.DrawTexture(new Rect(730, 640,77,98), btnLock);}
+				if (otvorenNivo < 7){GUI.DrawTexture(new Rect(450, 630, 392, 104), levelsMeni[6]); GUI.DrawTexture(new Rect(730, 640,77,98), btnLock);}
 				else if (GUI.Button(new Rect(450, 630, 392, 104), levelsMeni[6]) && selectMeni)
 				{
 					gameObject.GetComponent<AudioSource>().PlayOneShot(zvukMaca);
@@ -324,7 +325,7 @@ public class main_engine : MonoBehaviour
 
                 //kolona 2
 				
-				if (otvorenNivo < 7){GUI.DrawTexture(new Rect(850, 0, 392, 104), levelsMeni[7]); GUI.DrawTexture(new Rect(1130, 10,77,98), btnLock);}
+				if (otvorenNivo < 8){GUI.DrawTexture(new Rect(850, 0, 392, 104), levelsMeni[7]); GUI.DrawTexture(new Rect(1130, 10,77,98), btnLock);}
 				else if (GUI.Button(new Rect(850, 0, 392, 104), levelsMeni[7]) && selectMeni)
 				{
 					gameObject.GetComponent<AudioSource>().PlayOneShot(zvukMaca);
@@ -332,7 +333,7 @@ public class main_engine : MonoBehaviour
 					PokreniIgru();
 				}
 				
-				if (otvorenNivo < 8){GUI.DrawTexture(new Rect(850, 105, 392, 104), levelsMeni[8]); GUI.DrawTexture(new Rect(1130, 115,77,98), btnLock);}
+				if (otvorenNivo < 9){GUI.DrawTexture(new Rect(850, 105, 392, 104), levelsMeni[8]); GUI.DrawTexture(new Rect(1130, 115,77,98), btnLock);}
 				else if (GUI.Button(new Rect(850, 105, 392, 104), levelsMeni[8]) && selectMeni)
 				{
 					gameObject.GetComponent<AudioSource>().PlayOneShot(zvukMaca);
@@ -340,7 +341,7 @@ public class main_engine : MonoBehaviour
 					PokreniIgru();
 				}
 				
-				if (otvorenNivo < 9){GUI.DrawTexture(new Rect(850, 210, 392, 104), levelsMeni[9]); GUI.DrawTexture(new Rect(1130, 220,77,98), btnLock);}
+				if (otvorenNivo < 10){GUI.DrawTexture(new Rect(850, 210, 392, 104), levelsMeni[9]); GUI.DrawTexture(new Rect(1130, 220,77,98), btnLock);}
 				else if (GUI.Button(new Rect(850, 210, 392, 104), levelsMeni[9]) && selectMeni)
 				{
 					gameObject.GetComponent<AudioSource>().PlayOneShot(zvukMaca);
@@ -348,7 +349,7 @@ public class main_engine : MonoBehaviour
 					PokreniIgru();
 				}
 				
-				if (otvorenNivo < 10){GUI.DrawTexture(new Rect(850, 315, 392, 104), levelsMeni[10]); GUI.DrawTexture(new Rect(1130, 325,77,98), btnLock);}
+				if (otvorenNivo < 11){GUI.DrawTexture(new Rect(850, 315, 392, 104), levelsMeni[10]); GUI.DrawTexture(new Rect(1130, 325,77,98), btnLock);}
 				else if (GUI.Button(new Rect(850, 315, 392, 104), levelsMeni[10]) && selectMeni)
 				{
 					gameObject.GetComponent<AudioSource>().PlayOneShot(zvukMaca);
@@ -356,7 +357,7 @@ public class main_engine : MonoBehaviour
 					PokreniIgru();
 				}
 				
-				if (otvorenNivo < 11){GUI.DrawTexture(new Rect(850, 420, 392, 104), levelsMeni[11]); GUI.DrawTexture(new Rect(1130, 430,77,98), btnLock);}
+				if (otvorenNivo < 12){GUI.DrawTexture(new Rect(850, 420, 392, 104), levelsMeni[11]); GUI.DrawTexture(new Rect(1130, 430,77,98), btnLock);}
 				else if (GUI.Button(new Rect(850, 420, 392, 104), levelsMeni[11]) && selectMeni)
 				{
 					gameObject.GetComponent<AudioSource>().PlayOneShot(zvukMaca);
@@ -364,7 +365,7 @@ public class main_engine : MonoBehaviour
 					PokreniIgru();
 				}
 				
-				if (otvorenNivo < 12){GUI.DrawTexture(new Rect(850, 525, 392, 104), levelsMeni[12]); GUI.DrawTexture(new Rect(1130, 535,77,98), btnLock);}
+				if (otvorenNivo < 13){GUI.DrawTexture(new Rect(850, 525, 392, 104), levelsMeni[12]); GUI.DrawTexture(new Rect(1130, 535,77,98), btnLock);}
 				else if (GUI.Button(new Rect(850, 525, 392, 104), levelsMeni[12]) && selectMeni)
 				{
 					gameObject.GetComponent<AudioSource>().PlayOneShot(zvukMaca);
@@ -372,7 +373,7 @@ public class main_engine : MonoBehaviour
 					PokreniIgru();
 				}
 				
-				if (otvorenNivo < 13){GUI.DrawTexture(new Rect(850, 630, 392, 104), levelsMeni[13]); GUI.DrawTexture(new Rect(1130, 640,77,98), btnLock);}
+				if (otvorenNivo < 14){GUI.DrawTexture(new Rect(850, 630, 392, 104), levelsMeni[13]); GUI.DrawTexture(new Rect(1130, 640,77,98), btnLock);}
 				else if (GUI.Button(new Rect(850, 630, 392, 104), levelsMeni[13]) && selectMeni)
 				{
 					gameObject.GetComponent<AudioSource>().PlayOneShot(zvukMaca);
@@ -382,7 +383,7 @@ public class main_engine : MonoBehaviour
 				
 				
 				//-------------kolona 3
-				if (otvorenNivo<14){GUI.DrawTexture(new Rect(880, 719, 392, 104), levelsMeni[14]); GUI.DrawTexture(new Rect(1210, 734,44,55), btnLock);}
+				if (otvorenNivo<15){GUI.DrawTexture(new Rect(880, 719, 392, 104), levelsMeni[14]); GUI.DrawTexture(new Rect(1210, 734,44,55), btnLock);}
 				else if (GUI.Button(new Rect(850, 684, 392, 104), levelsMeni[14]) && selectMeni)
 				{
 					gameObject.GetComponent<AudioSource>().PlayOneShot(zvukMaca);
@@ -487,6 +488,7 @@ public class main_engine : MonoBehaviour
 		
 		brojStrela = 10 + (int)Mathf.Round(level/1.5F);
 		nivoBrojStrela = brojStrela;
+		pogodak = 0;
 		
 		anim.SetBool(walkBool, false);
 		AdmobAd.Instance().LoadInterstitialAd();

@@ -62,20 +62,20 @@ public class GameTests
     }
 
     [Fact]
-    public void G2_UnlockedLevelsStartOnClickAndLockedOnesCannot()
+    public void G2_ASavedLevelOpensThatManyEntriesAndLocksTheRest()
     {
         Start(3);
         Play.Press("btnStart");
-        Assert.True(Play.Shows("button", "levelsMeni3"));
-        int locked = Play.At("levelsMeni4");
-        Assert.Equal(new[] { "texture", "levelsMeni4" }, Engine.lastControls[locked]);
+        Assert.Equal(3, Engine.lastControls.Count(c => c[0] == "button" && c[1].StartsWith("levelsMeni")));
+        int locked = Play.At("levelsMeni3");
+        Assert.Equal(new[] { "texture", "levelsMeni3" }, Engine.lastControls[locked]);
         Assert.Equal("btnLock", Engine.lastControls[locked + 1][1]);
         Engine.press = locked;
         Play.Frames(2);
         Assert.True(hero.startMeni);
-        Play.Press("levelsMeni3");
+        Play.Press("levelsMeni2");
         Assert.False(hero.startMeni);
-        Assert.Equal("4", Hud("levelTxt"));
+        Assert.Equal("3", Hud("levelTxt"));
     }
 
     [Fact]
@@ -266,7 +266,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G9_NextLevelAfterEnoughHits()
+    public void G9_NextLevelAfterEnoughHitsAndItsHitsStartFromNone()
     {
         Start();
         StartLevel("levelsMeni0");
@@ -279,6 +279,10 @@ public class GameTests
         Assert.Equal(2, hero.otvorenNivo);
         Assert.Equal(11, hero.brojStrela);
         Assert.Single(Engine.objects, o => o.name == "level_1(Clone)");
+        hero.brojStrela = 0;
+        Play.Frames(1);
+        Assert.False(Play.Shows("button", "btnNextLevel"));
+        Assert.True(Play.Shows("button", "btnQuit"));
     }
 
     [Fact]

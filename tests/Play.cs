@@ -16,7 +16,6 @@ static class Play
         Console.SetError(TextWriter.Null);
         Engine.prefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
         main_engine.level = 1;
-        main_engine.pogodak = 0;
         Joystick.position = new Vector2(0, 0);
         Joystick.tapCount = 0;
         Scenes.Load(scene, scene == "game" ? null : server.Value);
