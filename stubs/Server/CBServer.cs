@@ -72,11 +72,12 @@ public class CBServer
         bool B(string name) => bool.TryParse(F(name), out bool b) && b;
         User me = users.FirstOrDefault(u => u.Id == N("IdAccount"));
         User Account() => me ?? throw new Failure("You must be logged in");
+        bool Taken(User u) => u.Username == F("Username") || F("Email") != "" && u.Email == F("Email");
         User Named(string name) => users.FirstOrDefault(u => u.Username == name) ?? throw new Failure("User not found: " + name);
         switch (route)
         {
             case "users/create":
-                if (users.Any(u => u.Username == F("Username") || F("Email") != "" && u.Email == F("Email")))
+                if (users.Any(Taken))
                     throw new Failure("Username or e-mail is already in use");
                 var created = new User { Id = ++next, Username = F("Username"), Password = F("Password"), Email = F("Email"), CustomData = Data(F("CustomData")) };
                 users.Add(created);
@@ -91,7 +92,7 @@ public class CBServer
                 users.Remove(Login(F("Username"), F("Password")));
                 return Ok();
             case "users/exists":
-                return Ok("exists", users.Any(u => u.Username == F("Username") || F("Email") != "" && u.Email == F("Email")));
+                return Ok("exists", users.Any(Taken));
             case "news/list":
                 return Page(data.GetProperty("news").EnumerateArray().OrderByDescending(n => n.GetProperty("Date").GetString()).Cast<object>().ToList(), N("Page"), N("Limit"));
             case "leaderboards/load":
