@@ -39,6 +39,8 @@ public class AnimalAI : MonoBehaviour
 
     public void Pogodjen()
     {
+        // A dead animal stays until its delayed Destroy; further hits on it count for nothing.
+        if (hp <= 0) return;
         hp--;
         main_engine.score += 100;
         main_engine.pogodak += 1;
@@ -46,6 +48,7 @@ public class AnimalAI : MonoBehaviour
         {
             GetComponent<Animation>().Play("death");
             Destroy(gameObject, 4);
+            speed = 0;
             // Reset to zero so the next pick is 5 seconds away, after the 4-second Destroy delay,
             // and the death animation is never replaced.
             vremeNaKojeOdabira = 0;

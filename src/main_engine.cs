@@ -159,7 +159,7 @@ public class main_engine : MonoBehaviour
 		GUI.backgroundColor = new Color(0f,0f,0f,0f);// Transparent background
 
 
-        if (brojStrela<1)
+        if (brojStrela<1 && !startMeni)
         {
 		    anim.SetBool(walkBool, true);
             // To pass, hits must be more than half of the level's arrows, using integer division.
@@ -175,7 +175,7 @@ public class main_engine : MonoBehaviour
                     Destroy(pojavaLevela.gameObject);
                     anim.SetBool(walkBool, false);
                     level++;
-                    otvorenNivo++;
+                    if (otvorenNivo < level) otvorenNivo = level;
                     // Arrows per level are 10 plus level/1.5 rounded. Level 1 gives 10 +
                     // round(0.67) = 11, level 3 gives 12, and level 15 gives 20. PokreniIgru uses
                     // the same formula, so keep the two in step.
@@ -231,8 +231,8 @@ public class main_engine : MonoBehaviour
                     gameObject.GetComponent<AudioSource>().PlayOneShot(zvukMaca);
                     Destroy(pojavaLevela.gameObject);
                     anim.SetBool(walkBool, false);
-                    // After a failed level, the unlocked level is set to the one just played.
-                    otvorenNivo = level;
+                    // After a failed level, the unlocked level is at least the one just played.
+                    if (otvorenNivo < level) otvorenNivo = level;
                     startMeni = true;
                 }
             }
@@ -500,8 +500,9 @@ public class main_engine : MonoBehaviour
 		// The axis is read again every frame, since the value copied in Start does not follow the
 		// stick.
 		ej = easyJoy.GetComponent<EasyJoystick>().JoystickAxis;
-		// strelaSpeed is static and reset in Start, so every reload begins from the same value.
-		strelaSpeed = 0.1F + (level/30);
+		// strelaSpeed grows with the level, from about 0.13 at level 1 to 0.6 at level 15, and
+		// replaces the value Start sets.
+		strelaSpeed = 0.1F + (level/30F);
 
         /////-------zivotinje
         vremePojaveZivotinja+=Time.deltaTime;

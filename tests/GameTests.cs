@@ -215,9 +215,14 @@ public class GameTests
         Assert.Equal("getHit", animal.GetComponent<Animation>().playing);
         Assert.False(arrow.GetComponent<StrelaAI>().strelaObj.GetComponent<Renderer>().enabled);
 
+        animal.GetComponent<AnimalAI>().speed = 3;
         animal.SendMessage("Pogodjen");
         Assert.Equal("death", animal.GetComponent<Animation>().playing);
+        float z = animal.transform.position.z;
+        animal.SendMessage("Pogodjen");
         Play.Seconds(3.9f);
+        Assert.Equal(z, animal.transform.position.z);
+        Assert.Equal(200, main_engine.score);
         Assert.Contains(animal, Engine.objects);
         Play.Seconds(0.2f);
         Assert.DoesNotContain(animal, Engine.objects);
@@ -286,7 +291,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G9_TooFewHitsQuitToTheMenuWithThePlayedLevelUnlocked()
+    public void G9_TooFewHitsQuitToTheMenuKeepingTheUnlockedLevels()
     {
         Start(5);
         StartLevel("levelsMeni2");
@@ -296,7 +301,8 @@ public class GameTests
         Assert.False(Play.Shows("button", "btnNextLevel"));
         Play.Press("btnQuit");
         Assert.True(hero.startMeni);
-        Assert.Equal(3, hero.otvorenNivo);
+        Assert.Equal(5, hero.otvorenNivo);
+        Assert.Single(Engine.lastControls, c => c[1] == "btnQuit");
         Assert.DoesNotContain(Engine.objects, o => o.name == "level_2(Clone)");
     }
 }
