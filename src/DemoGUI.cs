@@ -342,9 +342,8 @@ public class DemoGUI : MonoBehaviour
         {
             this.textLog += (textLog == string.Empty ? string.Empty : "\n") + score.rank + ") " + score.user.username + " = " + score.score;
         }
-        // Busy is cleared before the follow-up request. That request's handler appends to the log
-        // built above rather than replacing it.
-        this.busy = false;
+        // Busy stays set for the follow-up request. That request's handler appends to the log
+        // built above rather than replacing it, and clears busy.
         // Second step of the chain: fetches the signed-in account's own score so it can be shown
         // under the list.
         this.leaderboard.HighscoreForAccount(CBManager.instance.loggedUser);
@@ -541,7 +540,8 @@ public class DemoGUI : MonoBehaviour
     }
     
     /// <summary>
-    /// A removed mail is confirmed by reloading the received list, whose handler clears busy.
+    /// A removed mail is confirmed by reloading the received list, whose handler clears busy; a
+    /// failure clears it at once.
     /// </summary>
     void OnMailRemoved(bool success, string error)
     {
@@ -554,6 +554,10 @@ public class DemoGUI : MonoBehaviour
         if (success)
         {
             CBManager.instance.LoadMails(false);
+        }
+        else
+        {
+            this.busy = false;
         }
     }
     #endregion
@@ -962,6 +966,7 @@ public class DemoGUI : MonoBehaviour
             {
                 this.busy = true;
                 this.textLog = string.Empty;
+                this.deleteUserError = string.Empty;
                 CBManager.instance.DeleteUser(this.deleteUserUsername, this.deleteUserPassword);
             }
         }
@@ -1004,6 +1009,7 @@ public class DemoGUI : MonoBehaviour
                 {
                     this.busy = true;
                     this.textLog = string.Empty;
+                    this.customDataError = string.Empty;
                     // The key is written into the local customData first. Update then sends the
                     // user, and OnUserUpdate clears busy and lists the stored fields. An existing
                     // key is overwritten.
@@ -1093,6 +1099,7 @@ public class DemoGUI : MonoBehaviour
                     {
                         this.busy = true;
                         this.textLog = string.Empty;
+                        this.leaderboardError = string.Empty;
                         CBManager.instance.LoadLeaderboard(leaderboardId);
                     }
                 }
@@ -1380,6 +1387,7 @@ public class DemoGUI : MonoBehaviour
                 else
                 {
                     this.busy = true;
+                    this.inventoryError = string.Empty;
                     CBInventory item = new CBInventory();
                     item.name = this.inventoryName;
                     item.quantity = quantity;
@@ -1597,7 +1605,7 @@ public class DemoGUI : MonoBehaviour
                 {
                     this.busy = true;           
                     // The mail is removed by its id. OnMailRemoved reloads the list, and that
-                    // reload clears busy.
+                    // reload clears busy; a failure clears it at once.
                     CBManager.instance.RemoveMail(this.mails[i].id);
                 }
                 

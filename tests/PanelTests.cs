@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using UnityEngine;
@@ -35,6 +36,13 @@ public class PanelTests
         Play.Type(username, "LOGIN EXISTING USER", "Username:");
         Play.Type(password, "LOGIN EXISTING USER", "Password:");
         Play.Press("LOGIN EXISTING USER", "Login");
+    }
+
+    /// <summary>Deletes the account as another client of the server would.</summary>
+    internal static void DeleteElsewhere(string username)
+    {
+        var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["Username"] = username, ["Password"] = "secret" });
+        new HttpClient().PostAsync(CBManager.instance.url + "users/delete", form).Result.EnsureSuccessStatusCode();
     }
 
     static void Logout()
@@ -296,5 +304,13 @@ public class PanelTests
         Assert.True(Play.Shows("label", "See you"));
         Play.Press("RECEIVED MAILS", "Delete");
         Assert.Equal(-1, Play.At("RECEIVED MAILS", "Delete"));
+
+        Play.Type(quinn, "To Username:");
+        Play.Type("Note", "Subject:");
+        Play.Type("To self", "Message:");
+        Play.Press("Send");
+        DeleteElsewhere(quinn);
+        Play.Press("RECEIVED MAILS", "Delete");
+        Assert.True(Play.Shows("label", "You must be logged in"));
     }
 }
