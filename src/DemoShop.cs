@@ -54,6 +54,7 @@ public class DemoShop : MonoBehaviour {
 	
 	void UnregisterCombuEvents()
 	{
+		if ( CBManager.instance == null ) return;
 		CBManager.instance.OnLogin -= OnUserLogin;
 		CBManager.instance.OnUpdateUser -= OnUserUpdate;
 		CBManager.instance.OnInventoryLoaded -= OnInventoryLoaded;
@@ -117,6 +118,8 @@ public class DemoShop : MonoBehaviour {
         else
         {
             textLog = "Failed to purchase " + purchaseItem.name;
+            purchaseItem = null;
+            player.LoadInventory();
             busy = false;
         }
     }

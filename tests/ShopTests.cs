@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -57,5 +58,12 @@ public class ShopTests
             Assert.True(Play.Shows("label", "x1 Shield"));
             OpenShop(username);
         }
+
+        PanelTests.DeleteElsewhere(username);
+        Play.Press("Potion (Price: 10)");
+        string[] shown = Engine.lastControls.Select(c => c[1]).ToArray();
+        Play.Frames(8);
+        Assert.Equal(shown, Engine.lastControls.Select(c => c[1]));
+        Assert.True(Play.Shows("label", "Failed to purchase Potion"));
     }
 }
