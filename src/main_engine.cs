@@ -58,7 +58,6 @@ public class main_engine : MonoBehaviour
 	public Texture shootButton;
 	public AudioClip hurtzvuk;
 	public static float score;
-	string tekst;
 	public GUIStyle stil;
 	public bool hurt;
 	
@@ -154,7 +153,7 @@ public class main_engine : MonoBehaviour
 		rx = Screen.width  / native_width;
 		ry = Screen.height / native_height;
 		
-		GUI.matrix = Matrix4x4.TRS(new Vector3(0, 0, 0), Quaternion.identity, new Vector3(rx, ry, 1f));
+		GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(rx, ry, 1f));
 		
 		GUI.backgroundColor = new Color(0f,0f,0f,0f);// Transparent background
 
@@ -172,7 +171,7 @@ public class main_engine : MonoBehaviour
                     gameObject.GetComponent<AudioSource>().PlayOneShot(fanfare);
                     // The current level object is removed before the next one is created, so two
                     // level layouts never overlap.
-                    Destroy(pojavaLevela.gameObject);
+                    Destroy(pojavaLevela);
                     anim.SetBool(walkBool, false);
                     level++;
                     if (otvorenNivo < level) otvorenNivo = level;
@@ -189,36 +188,36 @@ public class main_engine : MonoBehaviour
                     if (level >=1 && level <3)
                     {
                         pojavaLevela = Instantiate(Resources.Load("level_1"),
-                        pozicijaLevela.transform.position,
-                        pozicijaLevela.transform.rotation) as GameObject;
+                        pozicijaLevela.position,
+                        pozicijaLevela.rotation) as GameObject;
                     }
 
                     if (level >= 3 && level < 7)
                     {
                         pojavaLevela = Instantiate(Resources.Load("level_2"),
-                        pozicijaLevela.transform.position,
-                        pozicijaLevela.transform.rotation) as GameObject;
+                        pozicijaLevela.position,
+                        pozicijaLevela.rotation) as GameObject;
                     }
 
                     if (level >= 7 && level < 11)
                     {
                         pojavaLevela = Instantiate(Resources.Load("level_3"),
-                        pozicijaLevela.transform.position,
-                        pozicijaLevela.transform.rotation) as GameObject;
+                        pozicijaLevela.position,
+                        pozicijaLevela.rotation) as GameObject;
                     }
 
                     if( level>=11 && level<=14)
                     {
                         pojavaLevela = Instantiate(Resources.Load("level_4"),
-                        pozicijaLevela.transform.position,
-                        pozicijaLevela.transform.rotation) as GameObject;
+                        pozicijaLevela.position,
+                        pozicijaLevela.rotation) as GameObject;
                     }
 
                     if (level == 15)
                     {
                         pojavaLevela = Instantiate(Resources.Load("level_5"),
-                        pozicijaLevela.transform.position,
-                        pozicijaLevela.transform.rotation) as GameObject;
+                        pozicijaLevela.position,
+                        pozicijaLevela.rotation) as GameObject;
                     }
                     
                 }
@@ -229,7 +228,7 @@ public class main_engine : MonoBehaviour
                 if (GUI.Button(new Rect(450, 330, 392, 104), btnQuit))
                 {
                     gameObject.GetComponent<AudioSource>().PlayOneShot(zvukMaca);
-                    Destroy(pojavaLevela.gameObject);
+                    Destroy(pojavaLevela);
                     anim.SetBool(walkBool, false);
                     // After a failed level, the unlocked level is at least the one just played.
                     if (otvorenNivo < level) otvorenNivo = level;
@@ -412,12 +411,10 @@ public class main_engine : MonoBehaviour
 			GUI.Label(new Rect(300, 120, 311, 95), brojStrela.ToString(), stil);
 				
 			GUI.DrawTexture(new Rect(20, 10, 392, 104), scoreTxt);
-			tekst = Mathf.Round(score).ToString();
-			GUI.Label(new Rect(480, 17, 200, 200), tekst, stil);
+			GUI.Label(new Rect(480, 17, 200, 200), Mathf.Round(score).ToString(), stil);
 				
 			GUI.DrawTexture(new Rect(1090, 10,140, 167), levelTxt);
-			tekst = Mathf.Round(level).ToString();
-			GUI.Label(new Rect(1144, 74, 200, 200), tekst, stil);
+			GUI.Label(new Rect(1144, 74, 200, 200), level.ToString(), stil);
 			
 			if (GUI.Button(new Rect(1100, 590,172,174), shootButton) && brojStrela>0 && !shootTrg && !ispaljenaStrela)
 			{	 
@@ -451,36 +448,36 @@ public class main_engine : MonoBehaviour
 		if (level >=1 && level <3)
 		{
 			pojavaLevela = Instantiate(Resources.Load("level_1"),
-			pozicijaLevela.transform.position,
-			pozicijaLevela.transform.rotation) as GameObject;
+			pozicijaLevela.position,
+			pozicijaLevela.rotation) as GameObject;
 		}
 
 		if (level >= 3 && level < 7)
 		{
 			pojavaLevela = Instantiate(Resources.Load("level_2"),
-			pozicijaLevela.transform.position,
-			pozicijaLevela.transform.rotation) as GameObject;
+			pozicijaLevela.position,
+			pozicijaLevela.rotation) as GameObject;
 		}
 
 		if (level >= 7 && level < 11)
 		{
 			pojavaLevela = Instantiate(Resources.Load("level_3"),
-			pozicijaLevela.transform.position,
-			pozicijaLevela.transform.rotation) as GameObject;
+			pozicijaLevela.position,
+			pozicijaLevela.rotation) as GameObject;
 		}
 
 		if( level>=11 && level<=14)
 		{
 			pojavaLevela = Instantiate(Resources.Load("level_4"),
-			pozicijaLevela.transform.position,
-			pozicijaLevela.transform.rotation) as GameObject;
+			pozicijaLevela.position,
+			pozicijaLevela.rotation) as GameObject;
 		}
 
 		if (level == 15)
 		{
 			pojavaLevela = Instantiate(Resources.Load("level_5"),
-			pozicijaLevela.transform.position,
-			pozicijaLevela.transform.rotation) as GameObject;
+			pozicijaLevela.position,
+			pozicijaLevela.rotation) as GameObject;
 		}
 
 		
@@ -511,22 +508,20 @@ public class main_engine : MonoBehaviour
             vremePojaveZivotinja = 0;
             // level/3 is integer division, and Random.Range(0, 2) with ints returns 0 or 1. At
             // level 6 the next spawn therefore comes after 8 or 9 seconds.
-            vremePojaveZivotinjaSledeci = 10 - (level / 3) + Mathf.Round(UnityEngine.Random.Range(0, 2));
+            vremePojaveZivotinjaSledeci = 10 - (level / 3) + Random.Range(0, 2);
 
             // level/2 is integer division, clamped to 1..6. It picks a Resources prefab named by
             // number.
-            float ii = Mathf.Round(level / 2);
-            if (ii < 1) ii = 1;if (ii > 6) ii = 6;
-            // The int Random.Range excludes its upper bound, so at ii = 3 only "1" or "2" can
-            // appear. When ii is 1 the result is always 1.
-            ii = Mathf.Round(UnityEngine.Random.Range(1, ii));
-
-			string part = ii.ToString();
+            float vrstaZivotinje = level / 2;
+            if (vrstaZivotinje < 1) vrstaZivotinje = 1;if (vrstaZivotinje > 6) vrstaZivotinje = 6;
+            // The bound is a float, so Random.Range returns a float and, once rounded, any prefab
+            // from "1" up to the bound can appear. When the bound is 1 the result is always 1.
+            vrstaZivotinje = Mathf.Round(Random.Range(1, vrstaZivotinje));
 
             // No new animals spawn once the arrows are used up.
             if (brojStrela >0)
-                pojavaZivotinje = Instantiate(Resources.Load(part),
-                        new Vector3(pocetnaPozicija.transform.position.x + Random.Range(-15, 15), 4, pocetnaPozicija.transform.position.z +Random.Range(14,28)),
+                pojavaZivotinje = Instantiate(Resources.Load(vrstaZivotinje.ToString()),
+                        new Vector3(pocetnaPozicija.position.x + Random.Range(-15, 15), 4, pocetnaPozicija.position.z +Random.Range(14,28)),
                         Quaternion.Euler(0,180,0)) as GameObject;
 			
         }

@@ -53,7 +53,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return (Transform)components[0]; } }
-        public GameObject gameObject { get { return this; } }
 
         public T AddComponent<T>() where T : Component, new()
         {
