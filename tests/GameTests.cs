@@ -46,7 +46,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G1_StartMenuOpensTheListGoesBackPlaysAndQuitsSavingTheLevel()
+    public void StartMenuOpensTheListGoesBackPlaysAndQuitsSavingTheLevel()
     {
         Start();
         Assert.Equal(0, Time.timeScale);
@@ -62,7 +62,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G2_ASavedLevelOpensThatManyEntriesAndLocksTheRest()
+    public void ASavedLevelOpensThatManyEntriesAndLocksTheRest()
     {
         Start(3);
         Play.Press("btnStart");
@@ -79,7 +79,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G3_PlayingPlacesTheLevelAndShowsArrowsScoreAndLevel()
+    public void PlayingPlacesTheLevelAndShowsArrowsScoreAndLevel()
     {
         Start();
         StartLevel("levelsMeni0");
@@ -102,7 +102,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G4_KeysAndStickMoveTheHeroAndTheWalkBlendRisesAndFalls()
+    public void KeysAndStickMoveTheHeroAndTheWalkBlendRisesAndFalls()
     {
         Start();
         StartLevel("levelsMeni0");
@@ -132,7 +132,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G5_ShootingTakesOneArrowAndSendsItHalfASecondLaterFromAboveTheHero()
+    public void ShootingTakesOneArrowAndSendsItHalfASecondLaterFromAboveTheHero()
     {
         Start();
         StartLevel("levelsMeni0");
@@ -162,7 +162,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G6_ArrowFliesAheadIsSteeredAndRemovedPastItsBounds()
+    public void ArrowFliesAheadIsSteeredAndRemovedPastItsBounds()
     {
         Start();
         StartLevel("levelsMeni0");
@@ -193,7 +193,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G7_AnimalsSpawnByLevelAndAHitTakesHpScoresAndKillsAtZero()
+    public void AnimalsSpawnByLevelAndAHitTakesHpScoresAndKillsAtZero()
     {
         Start();
         StartLevel("levelsMeni0", true);
@@ -253,7 +253,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G8_AnAnimalInFrontKillsTheHeroAndTheSceneReloadsToTheMenu()
+    public void AnAnimalInFrontKillsTheHeroAndTheSceneReloadsToTheMenu()
     {
         Start();
         StartLevel("levelsMeni0");
@@ -271,7 +271,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G9_NextLevelAfterEnoughHitsAndItsHitsStartFromNone()
+    public void NextLevelAfterEnoughHitsAndItsHitsStartFromNone()
     {
         Start();
         StartLevel("levelsMeni0");
@@ -291,7 +291,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G9_TooFewHitsQuitToTheMenuKeepingTheUnlockedLevels()
+    public void TooFewHitsQuitToTheMenuKeepingTheUnlockedLevels()
     {
         Start(5);
         StartLevel("levelsMeni2");

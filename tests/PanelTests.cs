@@ -52,7 +52,7 @@ public class PanelTests
     }
 
     [Fact]
-    public void D1_NewsLoadsOnOpeningAndOnTheNewsTabThreeAPage()
+    public void NewsLoadsOnOpeningAndOnTheNewsTabThreeAPage()
     {
         Assert.True(Play.Shows("label", "Welcome (01 12 2026): "));
         Assert.True(Play.Shows("label", "Leaderboards (10 11 2026): "));
@@ -63,7 +63,7 @@ public class PanelTests
     }
 
     [Fact]
-    public void D2_CreateUserWithEmailAndNames()
+    public void CreateUserWithEmailAndNames()
     {
         string username = Create("ann", "Ann", "Lee");
         Assert.StartsWith("User created", Play.Log);
@@ -86,7 +86,7 @@ public class PanelTests
     }
 
     [Fact]
-    public void D3_VerifyAUserByUsernameOrEmail()
+    public void VerifyAUserByUsernameOrEmail()
     {
         string username = Create("cid");
         Play.Press("Verify");
@@ -103,7 +103,7 @@ public class PanelTests
     }
 
     [Fact]
-    public void D4_LoginShowsTheNameAndLogoutEndsIt()
+    public void LoginShowsTheNameAndLogoutEndsIt()
     {
         string username = Create("dan", "Dan", "Moe");
         Play.Press("Login User");
@@ -121,7 +121,7 @@ public class PanelTests
     }
 
     [Fact]
-    public void D5_DeleteAnAccountAfterWhichLoginFails()
+    public void DeleteAnAccountAfterWhichLoginFails()
     {
         string username = Create("eve");
         Play.Press("Login User");
@@ -134,7 +134,7 @@ public class PanelTests
     }
 
     [Fact]
-    public void D6_CustomDataIsSavedOnTheLoggedUser()
+    public void CustomDataIsSavedOnTheLoggedUser()
     {
         Login(Create("fay"));
         Play.Press("Custom");
@@ -159,7 +159,7 @@ public class PanelTests
     }
 
     [Fact]
-    public void D7_LeaderboardHighscoresBestFirstWithMyScoreUnder()
+    public void LeaderboardHighscoresBestFirstWithMyScoreUnder()
     {
         string first = Create("gus"), second = Create("hal");
         SaveScore(first, "50");
@@ -186,7 +186,7 @@ public class PanelTests
     }
 
     [Fact]
-    public void D8_AchievementProgressAddsUpToFinished()
+    public void AchievementProgressAddsUpToFinished()
     {
         Login(Create("joe"));
         Play.Press("Achievements");
@@ -209,7 +209,7 @@ public class PanelTests
     }
 
     [Fact]
-    public void D9_ContactsRequestAcceptIgnoreAndRemove()
+    public void ContactsRequestAcceptIgnoreAndRemove()
     {
         string kim = Create("kim"), lee = Create("lee"), max = Create("max");
         Login(kim);
@@ -243,7 +243,7 @@ public class PanelTests
     }
 
     [Fact]
-    public void D10_InventoryAddEditAndRemove()
+    public void InventoryAddEditAndRemove()
     {
         Login(Create("ned"));
         Play.Press("Inventory");
@@ -267,7 +267,7 @@ public class PanelTests
     }
 
     [Fact]
-    public async System.Threading.Tasks.Task D11_ScreenshotSentListedAndRemoved()
+    public async System.Threading.Tasks.Task ScreenshotSentListedAndRemoved()
     {
         Login(Create("oli"));
         Play.Press("Files");
@@ -281,7 +281,7 @@ public class PanelTests
     }
 
     [Fact]
-    public void D12_MailSentReadByTheOtherUserAndDeleted()
+    public void MailSentReadByTheOtherUserAndDeleted()
     {
         string pam = Create("pam"), quinn = Create("quinn");
         Login(pam);

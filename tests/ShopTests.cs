@@ -19,7 +19,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void S1_LoginShowsTheItemsCoinsAndInventory()
+    public void LoginShowsTheItemsCoinsAndInventory()
     {
         string username = CreateInPanel();
         Play.Load("shop");
@@ -32,7 +32,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void S2_BuyWithEnoughCoinsOnly()
+    public void BuyWithEnoughCoinsOnly()
     {
         string username = CreateInPanel();
         OpenShop(username);
