@@ -1,5 +1,13 @@
 using SimpleJSON;
 
+public enum CBLeaderboardInterval
+{
+    Total,
+    Month,
+    Week,
+    Today
+}
+
 [System.Serializable]
 public class CBLeaderboard 
 {

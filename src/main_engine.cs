@@ -1,13 +1,5 @@
 using UnityEngine;
 
-public enum CBLeaderboardInterval
-{
-    Total,
-    Month,
-    Week,
-    Today
-}
-
 public class main_engine : MonoBehaviour
 {
 	/// <summary>
